@@ -1,0 +1,66 @@
+using System.Xml;
+
+namespace JalvoRia.Xlsx
+{
+    using JalvoRia.ExcelCreator;
+    using ICell = XlsxCell;
+    using IRow = XlsxRow;
+
+    /// <summary>
+    /// Container for the sheetView elements. Each view is added as an array child, and unknown
+    /// children are kept as generic nodes.
+    /// </summary>
+    internal class CT_sheetViews : XlsxBase
+    {
+        internal CT_sheetView sheetView;
+        public CT_sheetViews()
+            : base()
+        {
+        }
+
+        public CT_sheetViews(System.Xml.XmlReader reader, XlsxBase parent)
+            : this()
+        {
+            this.SetParent(parent, null);
+            this.GetElementData(reader);
+        }
+
+        internal override bool GetElementData(System.Xml.XmlReader reader)
+        {
+            this.SetOriginalNodeName(reader);
+            if (reader.HasAttributes == true)
+            {
+                for (int i = 0, end = reader.AttributeCount; i < end; ++i)
+                {
+                    reader.MoveToAttribute(i);
+                    this.LearnAttribute(reader.Name, reader.Value, null,false,-1);
+                }
+                reader.MoveToElement();
+            }
+            if (reader.IsEmptyElement == true)
+            {
+                return true;
+            }
+            while (reader.Read())
+            {
+                if (reader.NodeType == XmlNodeType.EndElement)
+                {
+                    break;
+                }
+                if (reader.NodeType == XmlNodeType.Element)
+                {
+                    switch (reader.Name)
+                    {
+                        case "sheetView":
+                            this.GET_ELEMNTDATA_MACRO_CHILD_ARRAY<CT_sheetView>(reader);
+                            break;
+                        default:
+                            this.AppendDefaultNodeList(reader, null, -1, false);
+                            break;
+                    }
+                }
+            }
+            return true;
+        }
+    }
+}
