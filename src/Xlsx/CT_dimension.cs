@@ -3,8 +3,6 @@ using System.Xml;
 namespace JalvoRia.Xlsx
 {
     using JalvoRia.ExcelCreator;
-    using ICell = XlsxCell;
-    using IRow = XlsxRow;
     /// <summary>
     /// The used-range reference of the worksheet, with its bounds cached as zero-based coordinates
     /// in rsx..rey.

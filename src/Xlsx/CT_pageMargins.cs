@@ -3,8 +3,6 @@ using System.Xml;
 namespace JalvoRia.Xlsx
 {
     using JalvoRia.ExcelCreator;
-    using ICell = XlsxCell;
-    using IRow = XlsxRow;
     /// <summary>
     /// The page margins of the sheet. The six standard attributes are bound to fields, and any
     /// others are kept as read. Values stay as text and are not parsed to numbers here.

@@ -3,8 +3,6 @@ using System.Xml;
 namespace JalvoRia.Xlsx
 {
     using JalvoRia.ExcelCreator;
-    using ICell = XlsxCell;
-    using IRow = XlsxRow;
     /// <summary>
     /// A selection inside a sheet view. Only activeCell and sqref are bound to fields; every other
     /// attribute is kept as read so it can be written back.

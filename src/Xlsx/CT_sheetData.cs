@@ -4,8 +4,6 @@ using System.Xml;
 namespace JalvoRia.Xlsx
 {
     using JalvoRia.ExcelCreator;
-    using ICell = XlsxCell;
-    using IRow = XlsxRow;
 
     /// <summary>
     /// Holds the rows of one worksheet in mainNodeList, kept sorted by zero-based row index so
@@ -135,7 +133,7 @@ namespace JalvoRia.Xlsx
             // A throwaway row used only as the search key for BinarySearch.
             CT_row row = new CT_row();
             row.ry = sy;
-            int index = this.BinarySearch(row, XlsxBase.SearchMode.FindOnly, null);
+            int index = this.BinarySearch(row, SearchMode.FindOnly, null);
             row = null;
             if (index >= 0)
             {
@@ -215,7 +213,7 @@ namespace JalvoRia.Xlsx
         {
             CT_row row = new CT_row();
             row.ry = sy;
-            int index = this.BinarySearch(row, XlsxBase.SearchMode.FindOnly, null);
+            int index = this.BinarySearch(row, SearchMode.FindOnly, null);
             if (index < 0)
             {
                 return false;
@@ -626,7 +624,7 @@ namespace JalvoRia.Xlsx
             CT_row row = new CT_row();
             row.ry = sy;
 
-            int index1 = this.BinarySearch(row, XlsxBase.SearchMode.FindOfStartPos, null);
+            int index1 = this.BinarySearch(row, SearchMode.FindOfStartPos, null);
             if (index1 < 0)
             {
                 this.read_row_index = Int32.MaxValue;
@@ -637,7 +635,7 @@ namespace JalvoRia.Xlsx
             CT_c cell = new CT_c();
             cell.rx = sx;
             row = (CT_row)this.mainNodeList[this.read_row_index];
-            this.read_col_index = row.BinarySearch(cell, XlsxBase.SearchMode.FindOfStartPos, null);
+            this.read_col_index = row.BinarySearch(cell, SearchMode.FindOfStartPos, null);
             if (this.read_col_index < 0)
             {
                 read_col_index = Int32.MaxValue;
@@ -764,7 +762,7 @@ namespace JalvoRia.Xlsx
             int index1 = -1;
             CT_row row = new CT_row();
             row.ry = sy;
-            index1 = this.BinarySearch(row, XlsxBase.SearchMode.FindOnly, null);
+            index1 = this.BinarySearch(row, SearchMode.FindOnly, null);
             row = null;
             if (index1 < 0)
             {

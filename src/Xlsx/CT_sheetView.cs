@@ -3,8 +3,6 @@ using System.Xml;
 namespace JalvoRia.Xlsx
 {
     using JalvoRia.ExcelCreator;
-    using ICell = XlsxCell;
-    using IRow = XlsxRow;
     /// <summary>
     /// One view of the sheet. Only showZeros, tabSelected and workbookViewId are filled from XML;
     /// the other attribute fields stay null after parsing, and their attributes are kept

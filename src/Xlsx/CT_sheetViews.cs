@@ -3,8 +3,6 @@ using System.Xml;
 namespace JalvoRia.Xlsx
 {
     using JalvoRia.ExcelCreator;
-    using ICell = XlsxCell;
-    using IRow = XlsxRow;
 
     /// <summary>
     /// Container for the sheetView elements. Each view is added as an array child, and unknown

@@ -75,7 +75,7 @@ namespace JalvoRia.Xlsx {
 		/// 親ノードをセットします。
 		/// </summary>
 		/// <param name="name">Name.</param>
-		internal void SetParent(XlsxBase parent, string name)
+		internal void SetParent(XlsxBase parent, string name = null)
 		{
 			this.parent = parent;
 			if (name != null) {
@@ -147,7 +147,7 @@ namespace JalvoRia.Xlsx {
 		// ------------
 
 		internal bool LearnAttribute(string name, string value,
-			XlsxBaseAttr customAttr, bool reLearn, int insertPosition)
+			XlsxBaseAttr customAttr = null, bool reLearn = false, int insertPosition = -1)
 		{
 			// With reLearn, an existing attribute of the same name is replaced at its position by
 			// customAttr or a fresh one, and value is not applied. Otherwise a new entry is added,
@@ -222,7 +222,7 @@ namespace JalvoRia.Xlsx {
 		/// position past the end appends.
 		/// </summary>
 		internal bool AppendDefaultNodeList(XmlReader reader,
-			XlsxBase cc, int insertPosition, bool insertNext)
+			XlsxBase cc = null, int insertPosition = -1, bool insertNext = false)
 		{
 			XlsxBase elem = new XlsxBase(reader, this);
 			elem.customClass = cc;
@@ -874,7 +874,7 @@ namespace JalvoRia.Xlsx {
 			return base.AddChild(child, insertPosition, items != null ? items : mainNodeList);
 		}
 
-		internal override int SortedAddChild(XlsxBase child, IList<XlsxBase> items)
+		internal override int SortedAddChild(XlsxBase child, IList<XlsxBase> items = null)
 		{
 			return base.SortedAddChild(child, items != null ? items : mainNodeList);
 		}

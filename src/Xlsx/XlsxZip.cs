@@ -431,7 +431,7 @@ namespace JalvoRia.Xlsx
 			ushort nDate = 0;
 			nDate |= (ushort)(lpDate.Day & 0x1F);
 			nDate |= (ushort)((lpDate.Month << 5) & 480);
-			nDate |= (ushort)(((lpDate.Year - 1800) & 127) << 9);
+			nDate |= (ushort)(((lpDate.Year - 1980) & 127) << 9);
 
 			// Timeフォーマット
 			ushort nTime = 0;
