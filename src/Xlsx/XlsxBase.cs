@@ -113,6 +113,7 @@ namespace JalvoRia.Xlsx {
 				reader.MoveToAttribute(j);
 				this.LearnAttribute(reader.Name, reader.Value, null, false, -1);
 			}
+			reader.MoveToElement();
 
 			// A self-closing element has no end tag, so reading on would consume its siblings.
 			if (reader.IsEmptyElement) {

@@ -17,6 +17,11 @@ namespace JalvoRia.Xlsx
 		internal List<XmlsEntry>			xmlsEntry = new List<XmlsEntry>();
 		internal int						writeBlock = (int)WriteMode.Normal;
 
+		// LoadXmlx reads the header through shift_jis, which .NET only knows once the code pages are registered
+		static XlsxZip()
+		{
+			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+		}
 		public XlsxZip()
 		{
 		}

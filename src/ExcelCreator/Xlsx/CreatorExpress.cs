@@ -216,16 +216,19 @@ namespace JalvoRia.ExcelCreator.Xlsx {
 		/// <include file='..\Document.xml' path='doc/CreatorExpress/Create/*'/>
 		public int CreateBook( string fileName, int sheetCount, xlsxVersion version ) {
 			// The core's handle is kept as the open-book marker. A negative value leaves the
-			// component treated as having no book, which CloseBook checks.
-			this.hBook = this.expressCore.CreateBook( fileName, sheetCount, version );
+			// component treated as having no book, which CloseBook checks. A second book is
+			// refused while the first stays open, so then the first one's handle is kept.
+			int handle = this.expressCore.CreateBook( fileName, sheetCount, version );
+			if ( this.expressCore.ErrorNo != ErrorNo.DupOpen ) { this.hBook = handle; }
 			this.SetError( this.expressCore.ErrorNo );
-			return this.hBook;
+			return handle;
 		}
 		/// <include file='..\Document.xml' path='doc/CreatorExpress/Open/*'/>
 		public int OpenBook( string fileName, string templateName ) {
-			this.hBook = this.expressCore.OpenBook( fileName, templateName );
+			int handle = this.expressCore.OpenBook( fileName, templateName );
+			if ( this.expressCore.ErrorNo != ErrorNo.DupOpen ) { this.hBook = handle; }
 			this.SetError( this.expressCore.ErrorNo );
-			return this.hBook;
+			return handle;
 		}
 
 		/// <include file='..\Document.xml' path='doc/CreatorExpress/Close/*'/>

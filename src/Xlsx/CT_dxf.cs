@@ -1,0 +1,49 @@
+using System.Xml;
+
+namespace JalvoRia.Xlsx
+{
+    using JalvoRia.ExcelCreator;
+
+    internal class CT_dxf : XlsxBase
+    {
+        public CT_dxf()
+            : base()
+        {
+        }
+
+        internal override bool GetElementData(System.Xml.XmlReader reader)
+        {
+            this.SetOriginalNodeName(reader);
+            if (reader.HasAttributes == true)
+            {
+                for (int i = 0, end = reader.AttributeCount; i < end; ++i)
+                {
+                    reader.MoveToAttribute(i);
+                    this.LearnAttribute(reader.Name, reader.Value, null, false, -1);
+                }
+                reader.MoveToElement();
+            }
+            if (reader.IsEmptyElement == true)
+            {
+                return true;
+            }
+            while (reader.Read())
+            {
+                if (reader.NodeType == XmlNodeType.EndElement)
+                {
+                    break;
+                }
+                if (reader.NodeType == XmlNodeType.Element)
+                {
+                    switch (reader.Name)
+                    {
+                        default:
+                            this.AppendDefaultNodeList(reader, null, -1, false);
+                            break;
+                    }
+                }
+            }
+            return true;
+        }
+    }
+}

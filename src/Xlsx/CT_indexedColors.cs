@@ -1,0 +1,55 @@
+using System.Xml;
+
+namespace JalvoRia.Xlsx
+{
+    using JalvoRia.ExcelCreator;
+
+    /// <summary>
+    /// The palette that replaces the built-in indexed colours; a colour's position is its index.
+    /// </summary>
+    internal class CT_indexedColors : XlsxBase
+    {
+        public CT_indexedColors()
+            : base()
+        {
+        }
+
+        internal override bool GetElementData(System.Xml.XmlReader reader)
+        {
+            this.SetOriginalNodeName(reader);
+            if (reader.HasAttributes == true)
+            {
+                for (int i = 0, end = reader.AttributeCount; i < end; ++i)
+                {
+                    reader.MoveToAttribute(i);
+                    this.LearnAttribute(reader.Name, reader.Value, null, false, -1);
+                }
+                reader.MoveToElement();
+            }
+            if (reader.IsEmptyElement == true)
+            {
+                return true;
+            }
+            while (reader.Read())
+            {
+                if (reader.NodeType == XmlNodeType.EndElement)
+                {
+                    break;
+                }
+                if (reader.NodeType == XmlNodeType.Element)
+                {
+                    switch (reader.Name)
+                    {
+                        case "rgbColor":
+                            this.GET_ELEMNTDATA_MACRO_CHILD_ARRAY<CT_rgbColor>(reader);
+                            break;
+                        default:
+                            this.AppendDefaultNodeList(reader, null, -1, false);
+                            break;
+                    }
+                }
+            }
+            return true;
+        }
+    }
+}
