@@ -282,8 +282,8 @@ namespace JalvoRia.Xlsx
 
             xmlTheme = xlsxZip.Search(null, "xl/theme/theme1.xml");
 
-            // styles.xml is found by its path: the relationship types of a new Strict book mix
-            // both namespaces, and a new book's part exists only as it is written back from here.
+            // styles.xml is found by its path, as workbook.xml is: the relationship types of a new
+            // Strict book mix both namespaces.
             XmlsEntry xmlStyles = xlsxZip.Search(null, "xl/styles.xml");
             if (xmlStyles != null) this.xlsxStyles = new XlsxStyles(xmlStyles);
 

@@ -164,16 +164,20 @@ namespace JalvoRia.ExcelCreator.Xlsx {
 			xlsxZip.temporaryPath = this.temporaryPath;
 			XlsxBookData xlsxBookData = new XlsxBookData();
 			xlsxBookData.refAttrMode = this.refAttrMode;
+			ErrorNo result = ErrorNo.None;
 			try {
 				xlsxZip.CreateXmlx( (int)version );
-				if ( !xlsxBookData.GetElementData( xlsxZip ) ) { throw new InvalidDataException(); }
-				for ( int i = 0; i < sheetCount; i++ ) {
-					if ( !xlsxBookData.CreateNewSheet( null, -1, null ) ) { throw new InvalidDataException(); }
+				if ( !xlsxBookData.GetElementData( xlsxZip ) ) { result = ErrorNo.Internal; }
+				for ( int i = 0; result == ErrorNo.None && i < sheetCount; i++ ) {
+					if ( !xlsxBookData.CreateNewSheet( null, -1, null ) ) { result = ErrorNo.Internal; }
 				}
 			} catch ( IOException ) {
+				result = ErrorNo.TempCreate;
+			}
+			if ( result != ErrorNo.None ) {
 				xlsxBookData.Dispose();
 				xlsxZip.Dispose();
-				this.errorNo = ErrorNo.TempCreate;
+				this.errorNo = result;
 				return -1;
 			}
 			return this.Open( xlsxZip, xlsxBookData, fileName, OpenMode.Create );
@@ -192,16 +196,13 @@ namespace JalvoRia.ExcelCreator.Xlsx {
 
 			XlsxZip xlsxZip = new XlsxZip();
 			xlsxZip.temporaryPath = this.temporaryPath;
-			if ( !xlsxZip.LoadXmlx( sourceName, null ) ) {
-				xlsxZip.Dispose();
-				this.errorNo = ErrorNo.CannotOpen;
-				return -1;
-			}
 			XlsxBookData xlsxBookData = new XlsxBookData();
 			xlsxBookData.refAttrMode = this.refAttrMode;
 			ErrorNo result = ErrorNo.None;
 			try {
-				if ( !xlsxBookData.GetElementData( xlsxZip ) ) {
+				if ( !xlsxZip.LoadXmlx( sourceName, null ) ) {
+					result = ErrorNo.CannotOpen;
+				} else if ( !xlsxBookData.GetElementData( xlsxZip ) ) {
 					result = ErrorNo.Document;
 				} else {
 					int worksheetCount = 0;
