@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Xml.Linq;
 using JalvoRia.ExcelCreator.Xlsx;
@@ -51,6 +52,10 @@ namespace JalvoRia.ExcelCreator.Tests
 			Assert.Equal("5", (string)workbook.Root.Element(XlsxFile.Main + "fileVersion").Attribute("lastEdited"));
 			Assert.Contains("xl/worksheets/sheet3.xml", XlsxFile.Names(file));
 			Assert.Contains("xl/styles.xml", XlsxFile.Names(file));
+			using (ZipArchive zip = ZipFile.OpenRead(file))
+			{
+				Assert.Equal(DateTime.Now.Year, zip.GetEntry("xl/workbook.xml").LastWriteTime.Year);
+			}
 		}
 
 		[Fact]
