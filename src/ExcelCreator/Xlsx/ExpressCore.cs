@@ -73,16 +73,10 @@ namespace JalvoRia.ExcelCreator.Xlsx {
 				if ( !this.bookInfo.xlsxBookData.refAttrMode ) { return 0; }
 				if ( !this.selectValid ) { this.errorNo = ErrorNo.Locate; return 0; }
 				XlsxSheetData sheetData = this.bookInfo.xlsxSheetData;
-				int xfno = -1;
-				CT_row row = sheetData.worksheet.sheetData.SelectRow( this.sy, false );
-				if ( row != null ) {
-					CT_c cell = row.SelectCell( this.sx, false );
-					if ( cell != null && XlsxBaseAttr.IsValid( cell.s ) ) {
-						xfno = cell.internals;
-					}
-					if ( xfno < 0 && XlsxBaseAttr.IsValid( row.s ) ) {
-						int.TryParse( row.s.value, out xfno );
-					}
+				CT_c cell = sheetData.worksheet.sheetData.SelectCell( this.sx, this.sy );
+				int xfno = ( cell != null && XlsxBaseAttr.IsValid( cell.s ) ) ? cell.internals : -1;
+				if ( xfno < 0 ) {
+					xfno = sheetData.worksheet.sheetData.GetRowXfNo( this.sy );
 				}
 				if ( xfno < 0 ) {
 					xfno = sheetData.GetColXfNo( this.sx );
