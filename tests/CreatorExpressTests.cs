@@ -85,6 +85,7 @@ namespace JalvoRia.ExcelCreator.Tests
 			creator.Cell("E1").Value = 2.25m;
 			creator.Cell("A2").Value = " text ";
 			creator.Cell("B2").Value = new DateTime(2026, 1, 2, 3, 4, 5);
+			creator.Cell("C2").Value = "a\u0001b";
 			creator.CloseBook(true);
 
 			Dictionary<string, XElement> cells = XlsxFile.Cells(file, Sheet1);
@@ -97,6 +98,7 @@ namespace JalvoRia.ExcelCreator.Tests
 			Assert.Equal(" text ", XlsxFile.Value(cells["A2"]));
 			Assert.Equal("d", (string)cells["B2"].Attribute("t"));
 			Assert.Equal("2026-01-02T03:04:05", XlsxFile.Value(cells["B2"]));
+			Assert.Equal("a_x0001_b", XlsxFile.Value(cells["C2"]));
 		}
 
 		[Fact]
@@ -300,6 +302,27 @@ namespace JalvoRia.ExcelCreator.Tests
 			Assert.Equal(new[] { ErrorNo.NotOpen, ErrorNo.CannotOpen, ErrorNo.InvalidFileName, ErrorNo.DupOpen, ErrorNo.SheetNo,
 				ErrorNo.Locate, ErrorNo.Locate, ErrorNo.Locate, ErrorNo.Attr, ErrorNo.DataKind }, raised);
 			Assert.Equal(new[] { "B2", "C3" }, XlsxFile.Cells(file, Sheet1).Keys);
+		}
+
+		[Fact]
+		public void Value_ThatTheXmlWriterRefuses_IsReportedAndTheBookStillCloses()
+		{
+			string temporary = PathOf("temp");
+			Directory.CreateDirectory(temporary);
+			creator.TemporaryPath = temporary;
+			string file = PathOf("surrogate.xlsx");
+			creator.CreateBook(file, 1, xlsxVersion.Xlsx2019);
+			creator.Cell("A1").Value = "before";
+			creator.Cell("A2").Value = "lone \uD800 surrogate";
+			Assert.Equal(ErrorNo.Write, creator.ErrorNo);
+			creator.Cell("A3").Value = "after";
+			Assert.Equal(ErrorNo.Write, creator.ErrorNo);
+			creator.CloseBook(true);
+
+			Assert.Equal(ErrorNo.Write, creator.ErrorNo);
+			Assert.Empty(Directory.GetFiles(temporary));
+			Assert.Equal(0, creator.CreateBook(file, 1, xlsxVersion.Xlsx2019));
+			creator.CloseBook(false);
 		}
 
 		[Fact]

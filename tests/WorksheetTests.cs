@@ -28,9 +28,13 @@ namespace JalvoRia.ExcelCreator.Tests
 			return sheetData;
 		}
 
+		/// <summary>The part that the sheet wrote; its entry and temporary file are disposed.</summary>
 		private static XDocument Written(XlsxSheetData sheetData)
 		{
-			return XDocument.Load(sheetData.xmlsEntry.xlsxXml.temporaryFile.GetFileName());
+			using (sheetData.xmlsEntry)
+			{
+				return XDocument.Load(sheetData.xmlsEntry.xlsxXml.temporaryFile.GetFileName());
+			}
 		}
 
 		[Fact]

@@ -384,7 +384,7 @@ namespace JalvoRia.Xlsx
                             break;
                         case XlsxCellValueType.String:
                             sheetData.xmlsEntry.xlsxXml.writer.WriteAttributeString("t", "str");
-                            nodeValue = cellValue.s;
+                            nodeValue = XlsxShared.GetControlString(cellValue.s);
                             if (string.IsNullOrEmpty(nodeValue) == false)
                             {
                                 // Tab, space and line feed at either end would be trimmed by

@@ -243,6 +243,9 @@ namespace JalvoRia.ExcelCreator.Xlsx {
 					}
 				} catch ( IOException ) {
 					this.errorNo = ErrorNo.Write;
+				} catch ( InvalidOperationException ) {
+					// A sheet whose XML writer failed on a cell can't be finished.
+					this.errorNo = ErrorNo.Write;
 				} catch ( UnauthorizedAccessException ) {
 					this.errorNo = ErrorNo.Create;
 				}
@@ -306,11 +309,13 @@ namespace JalvoRia.ExcelCreator.Xlsx {
 				this.errorNo = ErrorNo.Locate;
 				return false;
 			}
-			if ( !sheetData.WriteValue( x, y, cellValue ) ) {
-				this.errorNo = ErrorNo.Write;
-				return false;
+			try {
+				if ( sheetData.WriteValue( x, y, cellValue ) ) { return true; }
+			} catch ( InvalidOperationException ) {
+				// The sheet's XML writer failed on an earlier cell and takes nothing more.
 			}
-			return true;
+			this.errorNo = ErrorNo.Write;
+			return false;
 		}
 
 		/// <summary>The value as WriteValue takes it, or null for a type it can't write.</summary>
