@@ -250,6 +250,13 @@ namespace JalvoRia.ExcelCreator.Tests
 
 			Assert.Empty(Directory.GetFiles(temporary));
 			Assert.True(File.Exists(PathOf("temp.xlsx")));
+
+			// A written sheet whose temporary file is gone can't be saved.
+			creator.CreateBook(PathOf("lost.xlsx"), 1, xlsxVersion.Xlsx2019);
+			creator.Cell("A1").Value = 1;
+			foreach (string name in Directory.GetFiles(temporary)) File.Delete(name);
+			creator.CloseBook(true);
+			Assert.Equal(ErrorNo.Create, creator.ErrorNo);
 		}
 
 		[Fact]

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
 using JalvoRia.Xlsx;
 using Xunit;
 
@@ -65,6 +68,20 @@ namespace JalvoRia.ExcelCreator.Tests
 		{
 			Assert.Equal("a_x0001_b\tc\nd_x001F_", XlsxShared.GetControlString("a\u0001b\tc\nd\u001F"));
 			Assert.Equal("plain", XlsxShared.GetControlString("plain"));
+		}
+
+		[Fact]
+		public void AttributesAreReadWithinTheirElementAndRelearned()
+		{
+			XmlReader reader = XmlReader.Create(new StringReader("<a><b fullCalcOnLoad=\"0\"/><c/></a>"));
+			reader.MoveToContent();
+			reader.Read();
+			XlsxBase node = new XlsxBase();
+			Assert.True(node.GetElementData(reader));
+			Assert.Empty(node.childNodeList);
+
+			node.LearnAttribute("fullCalcOnLoad", "1", null, true);
+			Assert.Equal(("fullCalcOnLoad", "1"), (node.attributeList.Single().name, node.attributeList.Single().value));
 		}
 
 		private class Numbers : SortArray<int>

@@ -56,5 +56,17 @@ namespace JalvoRia.ExcelCreator.Tests
 				Assert.Equal("rId4", ((CT_sheet)book.workbook.sheets.mainNodeList[1]).r_id.value);
 			}
 		}
+
+		[Fact]
+		public void BookWithItsOwnKeywordTestsNamesAgainstIt()
+		{
+			using (XlsxBookData book = new XlsxBookData())
+			{
+				book.SetVarNameMode(VarNameMode.Individual);
+				book.SetKeyword("##");
+				Assert.True(book.IsKeyword("##name"));
+				Assert.False(book.IsKeyword("**name"));
+			}
+		}
 	}
 }

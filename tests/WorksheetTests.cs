@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
@@ -72,6 +73,9 @@ namespace JalvoRia.ExcelCreator.Tests
 			Assert.Equal("1.5", c3.v.nodeValue);
 			CT_c a4 = rows.SelectRow(3, false).SelectCell(0, false);
 			Assert.Equal((0, 3, 4), (a4.rx, a4.ry, a4.vValue));
+			XlsxCellValue stringIndex = new XlsxCellValue();
+			Assert.True(a4.GetCellValue(ref stringIndex));
+			Assert.Equal((XlsxCellValueType.Long, 4), (stringIndex.valueType, stringIndex.lVal));
 
 			XlsxSheetData plain = Read(xml, false);
 			Assert.Equal(0, plain.worksheet.sheetData.GetMainChildCount());
@@ -99,6 +103,17 @@ namespace JalvoRia.ExcelCreator.Tests
 			XNamespace main = written.Root.Name.Namespace;
 			Assert.Equal(new[] { "B1", "A3" }, System.Linq.Enumerable.Select(written.Root.Descendants(main + "c"), c => (string)c.Attribute("r")));
 			Assert.NotNull(written.Root.Element(main + "pageMargins"));
+
+			// The other path builds each cell as an object; its type goes on the cell.
+			XlsxSheetData objects = Read(Head + "><sheetData/></worksheet>", false);
+			objects.xmlsEntry.writeCellUnit = false;
+			XlsxCellValue date = new XlsxCellValue();
+			date.valueType = XlsxCellValueType.DateString;
+			date.s = "2026-01-02T03:04:05";
+			Assert.True(objects.worksheet.sheetData.WriteValue(0, 0, date));
+			Assert.True(objects.SetFooterElementData(objects.xmlsEntry));
+			XDocument built = Written(objects);
+			Assert.Equal("d", (string)built.Root.Descendants(main + "c").Single().Attribute("t"));
 		}
 	}
 }

@@ -71,6 +71,35 @@ namespace JalvoRia.ExcelCreator.Tests
 		}
 
 		[Fact]
+		public void NextSerialFollowsTheHighestNumberedEntry()
+		{
+			using (XlsxZip zip = new XlsxZip())
+			{
+				zip.AppendBinaryEntry("", Text(1), 0);
+				zip.AppendBinaryEntry("xl/media/image3.png", Text(1), 0);
+				zip.AppendBinaryEntry("xl/media/image1.png", Text(1), 0);
+				Assert.Equal(4, zip.GetNextSerial("xl/media/image"));
+			}
+		}
+
+		[Fact]
+		public void SerializedRecordsLoadBackWithAnEmptyOne()
+		{
+			string name = Path.Combine(folder, "records.bin");
+			using (Serializer saved = new Serializer())
+			{
+				saved.Backup(1, 0, "", -1);
+				saved.Backup(2, 0, "text", -1);
+				Assert.Equal(0, saved.SaveFile(name));
+			}
+			using (Serializer loaded = new Serializer())
+			{
+				Assert.Equal(0, loaded.LoadFile(name));
+				Assert.Equal(new[] { 0, 8 }, loaded.serializeTable.Select(r => r.hdr.len));
+			}
+		}
+
+		[Fact]
 		public void FileThatIsNoZipIsRefused()
 		{
 			string name = Path.Combine(folder, "plain.xlsx");

@@ -576,7 +576,8 @@ namespace JalvoRia.Xlsx
                                 cell.t = new XlsxBaseAttr();
                             }
                             cell.t.value = "str";
-                            this.LearnAttribute("t", null, cell.t, false, -1);
+                            cell.t.name = "t";
+                            cell.attributeLinkList.AddLast(cell.t);
                             break;
                         case XlsxCellValueType.DateString:
                             if (cell.t == null)
@@ -584,7 +585,8 @@ namespace JalvoRia.Xlsx
                                 cell.t = new XlsxBaseAttr();
                             }
                             cell.t.value = "d";
-                            this.LearnAttribute("t", null, cell.t, false, -1);
+                            cell.t.name = "t";
+                            cell.attributeLinkList.AddLast(cell.t);
                             cell.v = cell.CreateValue(true);
                             cell.v.nodeValue = cellValue.s;
                             break;

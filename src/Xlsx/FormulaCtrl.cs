@@ -313,7 +313,7 @@ namespace JalvoRia.Xlsx
 				// [1]Sheet1 is another book and Sheet1:Sheet3 spans sheets; neither is one sheet here.
 				return -1;
 			}
-			// SelectSheet reads one past a trailing quote; no sheet name may end with one anyway.
+			// No sheet name may end with a quote.
 			if (bookData == null || name.Length == 0 || name[0] == '[' || name[name.Length - 1] == '\'') return -1;
 			XlsxSheetData sheet = bookData.SelectSheet(name);
 			return sheet != null && sheet.worksheet != null ? sheet.worksheet.ownSheetIndex : -1;

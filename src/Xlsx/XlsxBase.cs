@@ -151,8 +151,8 @@ namespace JalvoRia.Xlsx {
 			XlsxBaseAttr customAttr = null, bool reLearn = false, int insertPosition = -1)
 		{
 			// With reLearn, an existing attribute of the same name is replaced at its position by
-			// customAttr or a fresh one, and value is not applied. Otherwise a new entry is added,
-			// so duplicates are possible.
+			// customAttr or a fresh one, which takes value when one is given. Otherwise a new entry
+			// is added, so duplicates are possible.
 			if (reLearn) {
 				int max = attributeList.Count;
 				for (int i = 0; i < max; i++) {
@@ -162,6 +162,9 @@ namespace JalvoRia.Xlsx {
 							customAttr != null ? customAttr : new XlsxBaseAttr();
 						if (string.IsNullOrEmpty(attributeList[i].name)) {
 							attributeList[i].name = name;
+						}
+						if (value != null) {
+							attributeList[i].value = value;
 						}
 						return true;
 					}
@@ -291,6 +294,7 @@ namespace JalvoRia.Xlsx {
 			if (entry != null) temporaryPath = entry.temporaryPath;
 
 			TemporaryFile tempFile = new TemporaryFile(temporaryPath);
+			if (xml.temporaryFile != null) xml.temporaryFile.Dispose();
 			xml.temporaryFile = tempFile;
 			tempFile.Create(false);
 			tempFile.Close();
@@ -556,18 +560,14 @@ namespace JalvoRia.Xlsx {
 			int max = 0;
 			if (childNodeLinkList.Count > 0) {
 				max = childNodeLinkList.Count;
-				// The outer loop repeats the whole walk of childNodeLinkList once per entry, so
-				// with 3 linked children each one is written 3 times.
-				for (int i = 0; i < max; i++) {
-					foreach (XlsxBase child1 in childNodeLinkList) {
-						if (child1.customClass != null) {
-							if ((child1.customClass.baseExtendFlags & XlsxBase.BASEFLAG_NoExportByCountZero) == 0 || child1.customClass.GetMainChildCount() > 0) {
-								child1.customClass.SetDefaultElementData(xml, namespaceURI);
-							}
-						} else {
-							if ((child1.baseExtendFlags & XlsxBase.BASEFLAG_NoExportByCountZero) == 0 || child1.GetMainChildCount() > 0) {
-								child1.SetDefaultElementData(xml, namespaceURI);
-							}
+				foreach (XlsxBase child1 in childNodeLinkList) {
+					if (child1.customClass != null) {
+						if ((child1.customClass.baseExtendFlags & XlsxBase.BASEFLAG_NoExportByCountZero) == 0 || child1.customClass.GetMainChildCount() > 0) {
+							child1.customClass.SetDefaultElementData(xml, namespaceURI);
+						}
+					} else {
+						if ((child1.baseExtendFlags & XlsxBase.BASEFLAG_NoExportByCountZero) == 0 || child1.GetMainChildCount() > 0) {
+							child1.SetDefaultElementData(xml, namespaceURI);
 						}
 					}
 				}

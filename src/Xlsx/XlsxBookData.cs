@@ -479,10 +479,10 @@ namespace JalvoRia.Xlsx
                                 // even if no string changes.
                                 xlsxSharedStrings.sst.sst.isValid = true;
                                 xlsxSharedStrings.sst.modify = true;
+                                xlsxSharedStrings.xmlsEntry = xmlsEntry;
+                                xlsxSharedStrings.myOwnRelationship = relatioship;
+                                xmlsEntry.xlsxXml.isStrict = isStrict;
                             }
-                            xlsxSharedStrings.xmlsEntry = xmlsEntry;
-                            xlsxSharedStrings.myOwnRelationship = relatioship;
-                            xmlsEntry.xlsxXml.isStrict = isStrict;
                         }
                     }
                 }
@@ -702,11 +702,10 @@ namespace JalvoRia.Xlsx
                 for (int I = 0, J = 0; I < sheetName.Length; I++)
                 {
                     sBuf[J++] = sheetName[I];
-                    if (sheetName[I] == '\'' && sheetName[I + 1] == '\'') I++;
+                    if (sheetName[I] == '\'' && I + 1 < sheetName.Length && sheetName[I + 1] == '\'') I++;
                 }
-                // sBuf keeps the input length, so the unused tail stays as '\0' characters in the
-                // key.
-                searchKey.name = new String(sBuf);
+                // sBuf keeps the input length; the unused tail of '\0' characters is cut off.
+                searchKey.name = new String(sBuf).TrimEnd('\0');
             }
 
             int sheetNo = BinarySearch(searchKey, SearchMode.FindOnly, searchTable);
@@ -1198,6 +1197,10 @@ namespace JalvoRia.Xlsx
                     refValue.isInvalidSheetName = false;
                     refValue.sheetNo = sheetNo;
                 }
+                else
+                {
+                    refValue.isInvalidSheetName = true;
+                }
 
             }
             return XlsxShared.A1toXYW(refValueA1,
@@ -1343,11 +1346,11 @@ namespace JalvoRia.Xlsx
         }
 
         /// <summary>
-        /// This tests only the static shared keyword as a prefix, whatever varNameMode is.
+        /// This tests the keyword of the book's varNameMode as a prefix.
         /// </summary>
         internal bool IsKeyword(String s)
         {
-            if (string.IsNullOrEmpty(s) || string.Compare(s, 0, sharedKeyword, 0, sharedKeyword.Length, StringComparison.Ordinal) != 0) return false;
+            if (string.IsNullOrEmpty(s) || string.Compare(s, 0, GetKeyword(), 0, GetKeyword().Length, StringComparison.Ordinal) != 0) return false;
 
             return true;
         }

@@ -686,10 +686,10 @@ namespace JalvoRia.Xlsx
                 return(false);
             }
             cellValue.xfno=this.internals;
-            // A compacted cell is returned as a Long straight from vValue. A cell that has both
-            // vMode set and a valid t attribute falls through to the text path below, where v is
-            // null, so the value is read as empty.
-            if(this.vMode!=0&&!XlsxBaseAttr.IsValid(this.t)) {
+            // A compacted cell is returned as a Long straight from vValue; for a shared-string cell
+            // that is its string index. A cell with another valid t attribute falls through to the
+            // text path below, where v is null, so the value is read as empty.
+            if(this.vMode!=0&&(!XlsxBaseAttr.IsValid(this.t)||this.t.value=="s")) {
                 cellValue.valueType=XlsxCellValueType.Long;
                 cellValue.lVal=this.vValue;
                 return(true);

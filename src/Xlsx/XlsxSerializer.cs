@@ -258,7 +258,7 @@ namespace JalvoRia.Xlsx
 					ret = -1;
 					break;
 				}
-				rec.data = null;
+				rec.data = new byte[0];
 				if (rec.hdr.len > 0)
 				{
 					rec.data = new byte[rec.hdr.len];
@@ -301,7 +301,7 @@ namespace JalvoRia.Xlsx
 						ret = -1;
 						break;
 					}
-					rec.data = null;
+					rec.data = new byte[0];
 					if (rec.hdr.len > 0)
 					{
 						rec.data = new byte[rec.hdr.len];

@@ -199,6 +199,8 @@ namespace JalvoRia.Xlsx
 				if( xmlsEntry[cnt].xlsxXml.temporaryFile != null){
 					if (ZipAppendFromFile(zip, (int)xmlsEntry[cnt].fileInfo.compression_method, xmlsEntry[cnt].fullName, xmlsEntry[cnt].xlsxXml.temporaryFile.GetFileName()) == false)
 					{
+						zip.zipClose(null);
+						return false;
 					}
 				}else{
 					// VMLへ文書転写の場合、VMLの予約文書に改行コードを入れて保存する
@@ -209,7 +211,11 @@ namespace JalvoRia.Xlsx
 						xmlsEntry[cnt].fileData = Encoding.UTF8.GetBytes(sb.ToString());
 						xmlsEntry[cnt].fileDataSize = (uint)xmlsEntry[cnt].fileData.Length;
 					}
-					ZipAppendFromMemory(zip, (int)xmlsEntry[cnt].fileInfo.compression_method, xmlsEntry[cnt].fullName, xmlsEntry[cnt].fileData, xmlsEntry[cnt].fileDataSize);
+					if (ZipAppendFromMemory(zip, (int)xmlsEntry[cnt].fileInfo.compression_method, xmlsEntry[cnt].fullName, xmlsEntry[cnt].fileData, xmlsEntry[cnt].fileDataSize) == false)
+					{
+						zip.zipClose(null);
+						return false;
+					}
 				}
 			}
 			if (zip.zipClose(null) != Compression.Libs.zlib.zlib_h.ZIP_OK)
@@ -376,7 +382,7 @@ namespace JalvoRia.Xlsx
 			for (int i = 0; i < nEntry; i++)
 			{
 				XmlsEntry files = xmlsEntry[i];
-				if (files.fullName.Length == 0 || String.Compare(files.fullName, 0, filePath, 0, startLength, false) == 0 )
+				if (files.fullName.Length > 0 && String.Compare(files.fullName, 0, filePath, 0, startLength, false) == 0 )
 				{
 					int serial = Tools.wtoi(files.fullName.Substring(startLength));
 					if (serial > nextSerial)
@@ -450,7 +456,7 @@ namespace JalvoRia.Xlsx
 			}
 			nTime |= (ushort)((lpDate.Minute & 0x3F) << 5);
 			nTime |= (ushort)((lpDate.Hour & 0x1F) << 11);
-			dt = (uint)((nDate & 0xFFFF) | ((nTime & 0xFFFF) << 16));
+			dt = (uint)((nTime & 0xFFFF) | ((nDate & 0xFFFF) << 16));
 
 			return true;
 		}

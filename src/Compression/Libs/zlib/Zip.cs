@@ -161,16 +161,16 @@ namespace JalvoRia.Compression.Libs.zlib
 			return err;
 		}
 
-		// XlsxZip packs the date into the low half and the time into the high half, the reverse of the zip headers.
+		// The DOS date is in the high half and the time in the low half, as in the zip headers.
 		// A date that is no valid DOS date (the callers pass 0 when they have none) means the time of writing.
 		private static DateTime DosDateToDateTime(uint dosDate)
 		{
-			int year = (int)((dosDate >> 9) & 0x7F) + 1980;
-			int month = (int)((dosDate >> 5) & 0x0F);
-			int day = (int)(dosDate & 0x1F);
-			int hour = (int)((dosDate >> 27) & 0x1F);
-			int minute = (int)((dosDate >> 21) & 0x3F);
-			int second = (int)((dosDate >> 16) & 0x1F) * 2;
+			int year = (int)((dosDate >> 25) & 0x7F) + 1980;
+			int month = (int)((dosDate >> 21) & 0x0F);
+			int day = (int)((dosDate >> 16) & 0x1F);
+			int hour = (int)((dosDate >> 11) & 0x1F);
+			int minute = (int)((dosDate >> 5) & 0x3F);
+			int second = (int)(dosDate & 0x1F) * 2;
 			if (month < 1 || month > 12 || day < 1 || day > DateTime.DaysInMonth(year, month) ||
 				hour > 23 || minute > 59 || second > 59)
 			{
