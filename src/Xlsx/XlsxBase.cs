@@ -559,7 +559,6 @@ namespace JalvoRia.Xlsx {
 			int phoneticIndex = -1;
 			int max = 0;
 			if (childNodeLinkList.Count > 0) {
-				max = childNodeLinkList.Count;
 				foreach (XlsxBase child1 in childNodeLinkList) {
 					if (child1.customClass != null) {
 						if ((child1.customClass.baseExtendFlags & XlsxBase.BASEFLAG_NoExportByCountZero) == 0 || child1.customClass.GetMainChildCount() > 0) {
