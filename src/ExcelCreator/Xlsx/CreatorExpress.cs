@@ -95,64 +95,64 @@ namespace JalvoRia.ExcelCreator.Xlsx {
 		[Browsable( false )]
 		public string ErrorMessage {
 			get {
-				string retorder = "";
+				string ret = "";
 				switch ( this.errorNo ) {
 					// No error gives an empty string, not the fallback text. Callers can test for
 					// empty to tell that nothing went wrong.
 					case ErrorNo.None:           break; //None
-					case ErrorNo.CannotOpen:     retorder = Properties.Resources.CannotOpen; break; //CannotOpen
-					case ErrorNo.FileHandle:     retorder = Properties.Resources.FileHandle; break; //FileHandle
-					case ErrorNo.NotOpen:        retorder = Properties.Resources.NotOpen; break; //NotOpen
-					case ErrorNo.SheetNo:        retorder = Properties.Resources.SheetNo; break; //SheetNo
-					case ErrorNo.Write:          retorder = Properties.Resources.Write; break; //Write
-					case ErrorNo.Action:         retorder = Properties.Resources.Action; break; //Action
-					case ErrorNo.DataKind:       retorder = Properties.Resources.DataKind; break; //DataKind
-					case ErrorNo.ErrorValue:     retorder = Properties.Resources.ErrorValue; break; //ErrorValue
-					case ErrorNo.ComboFile:      retorder = Properties.Resources.ComboFile; break; //ComboFile
-					case ErrorNo.Clear:          retorder = Properties.Resources.Clear; break; //Clear
-					case ErrorNo.Copy:           retorder = Properties.Resources.Copy; break; //Copy
-					case ErrorNo.Paste:          retorder = Properties.Resources.Paste; break; //Paste
-					case ErrorNo.Insert:         retorder = Properties.Resources.Insert; break; //Insert
-					case ErrorNo.Delete:         retorder = Properties.Resources.Delete; break; //Delete
-					case ErrorNo.Length:         retorder = Properties.Resources.Length; break; //Length
-					case ErrorNo.Locate:         retorder = Properties.Resources.Locate; break; //Locate
-					case ErrorNo.Attr:           retorder = Properties.Resources.Attr; break; //Attr
-					case ErrorNo.Param:          retorder = Properties.Resources.Param; break; //Param
-					case ErrorNo.NoData:         retorder = Properties.Resources.NoData; break; //NoData
-					case ErrorNo.EndOfData:      retorder = Properties.Resources.EndOfData; break; //EndOfData
-					case ErrorNo.VarPoint:       retorder = Properties.Resources.VarPoint; break; //VarPoint
-					case ErrorNo.BreakCount:     retorder = Properties.Resources.BreakCount; break; //BreakCount
-					case ErrorNo.InternalMemory: retorder = Properties.Resources.InternalMemory; break; //InternalMemory
-					case ErrorNo.Memory:         retorder = Properties.Resources.Memory; break; //Memory
-					case ErrorNo.Internal:       retorder = Properties.Resources.Internal; break; //Internal
-					case ErrorNo.Function:       retorder = Properties.Resources.Function; break; //Function
-					case ErrorNo.DupOpen:        retorder = Properties.Resources.DupOpen; break; //DupOpen
-					case ErrorNo.NotSheet:       retorder = Properties.Resources.NotSheet; break; //NotSheet
-					case ErrorNo.SaveAbort:      retorder = Properties.Resources.SaveAbort; break; //SaveAbort
-					case ErrorNo.NotVariable:    retorder = Properties.Resources.NotVariable; break; //NotVariable
-					case ErrorNo.Version:        retorder = Properties.Resources.Version; break; //Version
-					case ErrorNo.SaveStream:     retorder = Properties.Resources.SaveStream; break; //SaveStream
-					case ErrorNo.SaveDelete:     retorder = Properties.Resources.SaveDelete; break; //SaveDelete
-					case ErrorNo.Create:         retorder = Properties.Resources.Create; break; //Create
-					case ErrorNo.TempCreate:     retorder = Properties.Resources.TempCreate; break; //TempCreate
-					case ErrorNo.TempOpen:       retorder = Properties.Resources.TempOpen; break; //TempOpen
-					case ErrorNo.Stream:         retorder = Properties.Resources.Stream; break; //Stream
-					case ErrorNo.Protect:        retorder = Properties.Resources.Protect; break; //Protect
-					case ErrorNo.Mutex:          retorder = Properties.Resources.Mutex; break; //Mutex
-					case ErrorNo.MaxFileName:    retorder = Properties.Resources.MaxFileName; break; //MaxFileName
-					case ErrorNo.InvalidFileName:retorder = Properties.Resources.InvalidFileName; break; //InvalidFileName
-					case ErrorNo.EmbedFile:      retorder = Properties.Resources.EmbedFile; break; //EmbedFile
-					case ErrorNo.Document:       retorder = Properties.Resources.Document; break; //Document
+					case ErrorNo.CannotOpen:     ret = Properties.Resources.CannotOpen; break; //CannotOpen
+					case ErrorNo.FileHandle:     ret = Properties.Resources.FileHandle; break; //FileHandle
+					case ErrorNo.NotOpen:        ret = Properties.Resources.NotOpen; break; //NotOpen
+					case ErrorNo.SheetNo:        ret = Properties.Resources.SheetNo; break; //SheetNo
+					case ErrorNo.Write:          ret = Properties.Resources.Write; break; //Write
+					case ErrorNo.Action:         ret = Properties.Resources.Action; break; //Action
+					case ErrorNo.DataKind:       ret = Properties.Resources.DataKind; break; //DataKind
+					case ErrorNo.ErrorValue:     ret = Properties.Resources.ErrorValue; break; //ErrorValue
+					case ErrorNo.ComboFile:      ret = Properties.Resources.ComboFile; break; //ComboFile
+					case ErrorNo.Clear:          ret = Properties.Resources.Clear; break; //Clear
+					case ErrorNo.Copy:           ret = Properties.Resources.Copy; break; //Copy
+					case ErrorNo.Paste:          ret = Properties.Resources.Paste; break; //Paste
+					case ErrorNo.Insert:         ret = Properties.Resources.Insert; break; //Insert
+					case ErrorNo.Delete:         ret = Properties.Resources.Delete; break; //Delete
+					case ErrorNo.Length:         ret = Properties.Resources.Length; break; //Length
+					case ErrorNo.Locate:         ret = Properties.Resources.Locate; break; //Locate
+					case ErrorNo.Attr:           ret = Properties.Resources.Attr; break; //Attr
+					case ErrorNo.Param:          ret = Properties.Resources.Param; break; //Param
+					case ErrorNo.NoData:         ret = Properties.Resources.NoData; break; //NoData
+					case ErrorNo.EndOfData:      ret = Properties.Resources.EndOfData; break; //EndOfData
+					case ErrorNo.VarPoint:       ret = Properties.Resources.VarPoint; break; //VarPoint
+					case ErrorNo.BreakCount:     ret = Properties.Resources.BreakCount; break; //BreakCount
+					case ErrorNo.InternalMemory: ret = Properties.Resources.InternalMemory; break; //InternalMemory
+					case ErrorNo.Memory:         ret = Properties.Resources.Memory; break; //Memory
+					case ErrorNo.Internal:       ret = Properties.Resources.Internal; break; //Internal
+					case ErrorNo.Function:       ret = Properties.Resources.Function; break; //Function
+					case ErrorNo.DupOpen:        ret = Properties.Resources.DupOpen; break; //DupOpen
+					case ErrorNo.NotSheet:       ret = Properties.Resources.NotSheet; break; //NotSheet
+					case ErrorNo.SaveAbort:      ret = Properties.Resources.SaveAbort; break; //SaveAbort
+					case ErrorNo.NotVariable:    ret = Properties.Resources.NotVariable; break; //NotVariable
+					case ErrorNo.Version:        ret = Properties.Resources.Version; break; //Version
+					case ErrorNo.SaveStream:     ret = Properties.Resources.SaveStream; break; //SaveStream
+					case ErrorNo.SaveDelete:     ret = Properties.Resources.SaveDelete; break; //SaveDelete
+					case ErrorNo.Create:         ret = Properties.Resources.Create; break; //Create
+					case ErrorNo.TempCreate:     ret = Properties.Resources.TempCreate; break; //TempCreate
+					case ErrorNo.TempOpen:       ret = Properties.Resources.TempOpen; break; //TempOpen
+					case ErrorNo.Stream:         ret = Properties.Resources.Stream; break; //Stream
+					case ErrorNo.Protect:        ret = Properties.Resources.Protect; break; //Protect
+					case ErrorNo.Mutex:          ret = Properties.Resources.Mutex; break; //Mutex
+					case ErrorNo.MaxFileName:    ret = Properties.Resources.MaxFileName; break; //MaxFileName
+					case ErrorNo.InvalidFileName:ret = Properties.Resources.InvalidFileName; break; //InvalidFileName
+					case ErrorNo.EmbedFile:      ret = Properties.Resources.EmbedFile; break; //EmbedFile
+					case ErrorNo.Document:       ret = Properties.Resources.Document; break; //Document
 					// Any code not listed here, such as a value added to the enum later, gets the
 					// fixed fallback text.
-					default: retorder = "エラーメッセージが取得できません。"; break;
+					default: ret = "エラーメッセージが取得できません。"; break;
 				}
 				// A resource lookup yields null when the string is absent for the current culture.
 				// Falling back here means the property never returns null.
-				if ( retorder == null ) {
-					retorder = "エラーメッセージが取得できません。";
+				if ( ret == null ) {
+					ret = "エラーメッセージが取得できません。";
 				}
-				return retorder;
+				return ret;
 			}
 		}
 
@@ -317,9 +317,9 @@ namespace JalvoRia.ExcelCreator.Xlsx {
 			get {
 				// Reading AttrNo also updates ErrorNo and can raise Error, so a plain read can
 				// fire the event.
-				int retorder = this.parentComponent.ExpressCore.AttrNo;
+				int ret = this.parentComponent.ExpressCore.AttrNo;
 				this.parentComponent.SetError( this.parentComponent.ExpressCore.ErrorNo );
-				return retorder;
+				return ret;
 			}
 			set {
 				this.parentComponent.ExpressCore.AttrNo = value;
