@@ -306,7 +306,6 @@ namespace JalvoRia.Xlsx
                             && ws.xlsxSheetData.worksheet.sheetFormatPr.customHeight != null
                             && ws.xlsxSheetData.worksheet.sheetFormatPr.customHeight.value == "1")
                         {
-                            string name = ws.xlsxSheetData.worksheet.sheetFormatPr.defaultRowHeight.name;
                             string value = ws.xlsxSheetData.worksheet.sheetFormatPr.defaultRowHeight.value;
                             sheetData.xmlsEntry.xlsxXml.writer.WriteAttributeString("ht", value);
                             sheetData.xmlsEntry.xlsxXml.writer.WriteAttributeString("customHeight", "1");
@@ -457,7 +456,6 @@ namespace JalvoRia.Xlsx
                             && ws.xlsxSheetData.worksheet.sheetFormatPr.customHeight != null
                             && ws.xlsxSheetData.worksheet.sheetFormatPr.customHeight.value == "1")
                         {
-                            string name = ws.xlsxSheetData.worksheet.sheetFormatPr.defaultRowHeight.name;
                             string value = ws.xlsxSheetData.worksheet.sheetFormatPr.defaultRowHeight.value;
                             sheetData.xmlsEntry.xlsxXml.writer.WriteAttributeString("ht", value);
                             sheetData.xmlsEntry.xlsxXml.writer.WriteAttributeString("customHeight", "1");
@@ -517,9 +515,8 @@ namespace JalvoRia.Xlsx
                     cell.rx = sx;
                     cell.ry = sy;
                     cell.r.value = (new XlsxShared.Cells(cell.rx, cell.ry)).GetName();
-                    XlsxBaseAttr attrR = cell.r;
-                    attrR.name = "r";
-                    cell.attributeLinkList.AddLast(attrR);
+                    cell.r.name = "r";
+                    cell.attributeLinkList.AddLast(cell.r);
                     if (styleAttr != null)
                     {
                         cell.attributeLinkList.AddLast(styleAttr);
@@ -546,9 +543,8 @@ namespace JalvoRia.Xlsx
                                 cell.t = new XlsxBaseAttr();
                             }
                             cell.t.value = "str";
-                            XlsxBaseAttr attrT = cell.t;
-                            attrT.name = "t";
-                            cell.attributeLinkList.AddLast(attrT);
+                            cell.t.name = "t";
+                            cell.attributeLinkList.AddLast(cell.t);
                             cell.vMode = 1;
                             cell.vStr = cellValue.s;
                             break;

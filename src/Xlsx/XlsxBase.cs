@@ -493,9 +493,8 @@ namespace JalvoRia.Xlsx {
 								default:
 									continue;
 							}
-							string namespaceName = nsURI;
 							name = attr.name.Substring(delim + 1, attr.name.Length - (delim + 1));
-							xml.writer.WriteAttributeString(prefix, name, namespaceName, attr.value);
+							xml.writer.WriteAttributeString(prefix, name, nsURI, attr.value);
 						} else {
 							xml.writer.WriteAttributeString(attr.name, attr.value);
 						}
@@ -513,7 +512,7 @@ namespace JalvoRia.Xlsx {
 				// early.
 				if (string.Compare(nodeName, "c") == 0) {
 					if (GetType() == typeof(CT_c)) {
-						CT_c CC = (CT_c)(XlsxBase)this;
+						CT_c CC = (CT_c)this;
 						if (CC.f != null) {
 							CC.f.SetElementData(xml, namespaceURI);
 						}
@@ -532,7 +531,7 @@ namespace JalvoRia.Xlsx {
 				} else if (string.Compare(nodeName, "si") == 0) {
 					// The cast assumes any node named "si" is a CT_si; another type with that name
 					// throws here.
-					CT_si CC = (CT_si)(XlsxBase)this;
+					CT_si CC = (CT_si)this;
 					if (CC.vMode > 0) {
 						xml.writer.WriteStartElement("t", namespaceURI);
 						// vMode 2 adds xml:space="preserve" so leading or trailing spaces in the
@@ -729,9 +728,8 @@ namespace JalvoRia.Xlsx {
 							default:
 								continue;
 						}
-						string namespaceName = nsURI;
 						name = attr.name.Substring(delim + 1, attr.name.Length - (delim + 1));
-						xml.writer.WriteAttributeString(prefix, name, namespaceName, attr.value);
+						xml.writer.WriteAttributeString(prefix, name, nsURI, attr.value);
 					} else {
 						xml.writer.WriteAttributeString(attr.name, attr.value);
 					}
@@ -881,8 +879,7 @@ namespace JalvoRia.Xlsx {
 
 		internal override int ChildCompare(XlsxBase item1, XlsxBase item2)
 		{
-			int ret = base.ChildCompare(item1, item2);
-			return ret;
+			return base.ChildCompare(item1, item2);
 		}
 
 		/// <summary>

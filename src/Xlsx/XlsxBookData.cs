@@ -1227,9 +1227,7 @@ namespace JalvoRia.Xlsx
         /// </summary>
         internal override int ChildCompare(XlsxSheetData item1, XlsxSheetData item2)
         {
-            XlsxSheetData w1 = item1;
-            XlsxSheetData w2 = item2;
-            return string.Compare(w1.name, w2.name, true);
+            return string.Compare(item1.name, item2.name, true);
         }
 
         internal int SearchXfNo(XFKey xfKey)

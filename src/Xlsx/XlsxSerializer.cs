@@ -741,7 +741,7 @@ namespace JalvoRia.Xlsx
 			if (bookData == null) return -1;
 			byte[] bytes = null;
 			Restore(rec, (short)SerializeRecordId.Book_PrimeRecord, 1, ref bytes);
-			bookData.imageFileNonDeleteMode = BitConverter.ToBoolean(bytes, 0); ;
+			bookData.imageFileNonDeleteMode = BitConverter.ToBoolean(bytes, 0);
 			return 0;
 		}
 

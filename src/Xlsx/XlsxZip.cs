@@ -98,7 +98,6 @@ namespace JalvoRia.Xlsx
 				globalInfo = new unz_global_info();
 			}
 
-			int cellMax = 0;
 			do
 			{
 				string szFileName = "";
@@ -109,7 +108,6 @@ namespace JalvoRia.Xlsx
 				{
 					break;
 				}
-				cellMax++;
 
 				// エントリの生成
 				XmlsEntry removeFiles = new XmlsEntry();
