@@ -652,15 +652,15 @@ namespace JalvoRia.Xlsx
             int mainChildCount = this.GetMainChildCount();
             while (this.read_row_index < mainChildCount)
             {
-                CT_row roww = (CT_row)this.mainNodeList[this.read_row_index];
-                int rowChildCount = roww.GetMainChildCount();
+                CT_row currentRow = (CT_row)this.mainNodeList[this.read_row_index];
+                int rowChildCount = currentRow.GetMainChildCount();
                 if (this.read_col_index < rowChildCount)
                 {
-                    CT_c celll = (CT_c)roww.mainNodeList[this.read_col_index];
-                    sy = celll.ry;
-                    sx = celll.rx;
-                    row = roww;
-                    cell = celll;
+                    CT_c currentCell = (CT_c)currentRow.mainNodeList[this.read_col_index];
+                    sy = currentCell.ry;
+                    sx = currentCell.rx;
+                    row = currentRow;
+                    cell = currentCell;
                     this.read_col_index++;
                     return true;
                 }

@@ -137,7 +137,7 @@ namespace JalvoRia.Xlsx
         /// </summary>
         internal bool CreateNewSheet(String newSheetName, int insertPosition, String sourceSheetName)
         {
-            int sheetCount = 0;
+            int lastEdited = 0;
 
             if (newSheetName != null && XlsxShared.CheckSheetName(newSheetName) == 0)
             {
@@ -162,18 +162,18 @@ namespace JalvoRia.Xlsx
 
             XlsxSheetData xlsxSheetData = new XlsxSheetData();
             contentTypes.CreateOverrideOfficedocument(xlsxPath, ".spreadsheetml.worksheet+xml");
-            sheetCount = 0;
+            lastEdited = 0;
             // lastEdited picks which worksheet template is used, and the same mapping is used for
             // the theme in GetElementData. A missing or non-numeric value leaves 0 and falls to
             // the Xlsx2007 template. Both methods must keep the same mapping.
             CT_fileVersion ver = GetFileVersion();
             if (ver != null && ver.lastEdited.value != null)
             {
-                int.TryParse(ver.lastEdited.value, out sheetCount);
+                int.TryParse(ver.lastEdited.value, out lastEdited);
             }
             String appVer = GetAppVersion();
 
-            switch (sheetCount)
+            switch (lastEdited)
             {
                 case 7:
                     // A valid conformance attribute is what sets isStrict in GetElementData, so
@@ -385,15 +385,15 @@ namespace JalvoRia.Xlsx
             // CreateNewSheet chooses worksheet templates.
             if (xmlTheme == null)
             {
-                int sheetCount = 0;
+                int lastEdited = 0;
                 CT_fileVersion ver = GetFileVersion();
                 if (ver != null && ver.lastEdited.value != null)
                 {
-                    int.TryParse(ver.lastEdited.value, out sheetCount);
+                    int.TryParse(ver.lastEdited.value, out lastEdited);
                 }
                 String appVer = GetAppVersion();
 
-                switch (sheetCount)
+                switch (lastEdited)
                 {
                     case 7:
                         if (isStrict)
@@ -1180,14 +1180,14 @@ namespace JalvoRia.Xlsx
         internal bool GetRefValue(string refString, XlsxRefValue refValue)
         {
             string sheetName = refString;
-            int sharpPos = refString.LastIndexOf('!');
+            int exclamationPos = refString.LastIndexOf('!');
             string refValueA1 = refString;
             refValue.isInvalidSheetName = false;
             refValue.sheetNo = -1;
-            if (sharpPos >= 0)
+            if (exclamationPos >= 0)
             {
-                sheetName = refString.Substring(0, sharpPos);
-                refValueA1 = refString.Substring(sharpPos + 1);
+                sheetName = refString.Substring(0, exclamationPos);
+                refValueA1 = refString.Substring(exclamationPos + 1);
                 XlsxSheetData sheet = new XlsxSheetData();
                 sheet.name = sheetName;
                 int sheetNo = BinarySearch(sheet, SearchMode.FindOnly, searchTable);

@@ -333,9 +333,9 @@ namespace JalvoRia.Xlsx
 			try
 			{
 				int serializeTableMax = serializeTable.Count;
-				for (int table = 0; table < serializeTableMax; table++)
+				for (int recordIndex = 0; recordIndex < serializeTableMax; recordIndex++)
 				{
-					SerializeRecord rec = serializeTable[table];
+					SerializeRecord rec = serializeTable[recordIndex];
 					fileStream.Write(rec.hdr.GetBytes(), 0, SerializeHeader.RECORD_SIZE);
 					if (rec.hdr.len != 0)
 						fileStream.Write(rec.data, 0, rec.hdr.len);
@@ -363,9 +363,9 @@ namespace JalvoRia.Xlsx
 				using (FileStream fileStream = new FileStream(fileName, FileMode.Create))
 				{
 					int serializeTableMax = serializeTable.Count;
-					for (int table = 0; table < serializeTableMax; table++)
+					for (int recordIndex = 0; recordIndex < serializeTableMax; recordIndex++)
 					{
-						SerializeRecord rec = serializeTable[table];
+						SerializeRecord rec = serializeTable[recordIndex];
 						fileStream.Write(rec.hdr.GetBytes(), 0, SerializeHeader.RECORD_SIZE);
 						if (rec.hdr.len != 0)
 							fileStream.Write(rec.data, 0, rec.hdr.len);
@@ -526,11 +526,11 @@ namespace JalvoRia.Xlsx
 			XmlsEntry xmlsEntry = null;
 
 			// レコードを走査
-			int recordTable = 0;
+			int recordIndex = 0;
 			int serializeTableMax = serializeTable.Count;
-			for (; recordTable < serializeTableMax; recordTable ++)
+			for (; recordIndex < serializeTableMax; recordIndex ++)
 			{
-				SerializeRecord rec = serializeTable[recordTable];
+				SerializeRecord rec = serializeTable[recordIndex];
 
 				switch (rec.hdr.id)
 				{
@@ -592,11 +592,11 @@ namespace JalvoRia.Xlsx
 			XmlsEntry xmlsEntry = null;
 
 			// レコードを走査
-			int recordTable = 0;
+			int recordIndex = 0;
 			int serializeTableMax = serializeTable.Count;
-			for (; recordTable < serializeTableMax; recordTable++)
+			for (; recordIndex < serializeTableMax; recordIndex++)
 			{
-				SerializeRecord rec = serializeTable[recordTable];
+				SerializeRecord rec = serializeTable[recordIndex];
 
 				switch (rec.hdr.id)
 				{
@@ -832,9 +832,9 @@ namespace JalvoRia.Xlsx
 
 			// XmlsEntry data backup
 			int xmlsEntryMax = xlsxZip.xmlsEntry.Count;
-			for (int xmlsEntry = 0; xmlsEntry < xmlsEntryMax; xmlsEntry++)
+			for (int xmlsEntryNo = 0; xmlsEntryNo < xmlsEntryMax; xmlsEntryNo++)
 			{
-				XmlsEntry target = xlsxZip.xmlsEntry[xmlsEntry];
+				XmlsEntry target = xlsxZip.xmlsEntry[xmlsEntryNo];
 				// When isBackupSheet is false, worksheet parts (xl/worksheets/sheet*.xml) are
 				// skipped. All other parts are still written.
 				if (isBackupSheet || 

@@ -29,8 +29,8 @@ namespace JalvoRia.Xlsx
 		{
 			if( !disposed ){
 				if( disposing ){
-					for( int i = xmlsEntry.Count, cellMax = i; i > 0; i-- ){
-						xmlsEntry[cellMax - i].Dispose();
+					for( int i = xmlsEntry.Count, entryCount = i; i > 0; i-- ){
+						xmlsEntry[entryCount - i].Dispose();
 					}
 					xmlsEntry.Clear();
 					xmlsEntry = null;
@@ -110,12 +110,12 @@ namespace JalvoRia.Xlsx
 				}
 
 				// エントリの生成
-				XmlsEntry removeFiles = new XmlsEntry();
-				removeFiles.fullName = szFileName;
-				removeFiles.fileInfo = fileInfo;
-				removeFiles.xlsxXml.namespaceURI	= null;
-				removeFiles.fileDataSize			= fileInfo.uncompressed_size;
-				removeFiles.fileData				= new byte[removeFiles.fileDataSize];
+				XmlsEntry entry = new XmlsEntry();
+				entry.fullName = szFileName;
+				entry.fileInfo = fileInfo;
+				entry.xlsxXml.namespaceURI	= null;
+				entry.fileDataSize			= fileInfo.uncompressed_size;
+				entry.fileData				= new byte[entry.fileDataSize];
 
 				//fileNameを生成する
 				int pathPos = 0;
@@ -126,17 +126,17 @@ namespace JalvoRia.Xlsx
 						pathPos = i + 1;
 					}
 				}
-				removeFiles.fileName = szFileName.Substring(pathPos);
+				entry.fileName = szFileName.Substring(pathPos);
 
 				// 計算チェーンは読み込まない
-				if (removeFiles.fileName == null || removeFiles.fileName.Length <= 0 ||
-					String.Compare(removeFiles.fileName, 0, "calcChain.xml", 0, 13, true) == 0)
+				if (entry.fileName == null || entry.fileName.Length <= 0 ||
+					String.Compare(entry.fileName, 0, "calcChain.xml", 0, 13, true) == 0)
 				{
 					continue;
 				}
 
 				// 展開する
-				if (ExportToMemory(unZip, removeFiles.fileData, removeFiles.fileDataSize) == false)
+				if (ExportToMemory(unZip, entry.fileData, entry.fileDataSize) == false)
 				{
 					continue;
 				}
@@ -147,36 +147,36 @@ namespace JalvoRia.Xlsx
 
 				if ((strEx != null && (String.Compare(strEx, 1, ".xml", 0, 4) == 0 || String.Compare(strEx, 0, ".rels", 0, 5) == 0)) || String.Compare(strEx, 1, ".vml", 0, 4) == 0)
 				{
-					if (String.Compare(removeFiles.fileName, 0, "[Content_Types]", 0, 15) == 0 ||
-						String.Compare(removeFiles.fileName, 0, "app.xml", 0, 7) == 0 ||
-						String.Compare(removeFiles.fileName, 0, "workbook.xml", 0, 12) == 0 ||
-						String.Compare(removeFiles.fileName, 0, "theme1", 0, 6) == 0 ||
-						String.Compare(removeFiles.fileName, 0, "sharedStrings", 0, 13) == 0 ||
-						String.Compare(removeFiles.fileName, 0, "sheet", 0, 5) == 0)
+					if (String.Compare(entry.fileName, 0, "[Content_Types]", 0, 15) == 0 ||
+						String.Compare(entry.fileName, 0, "app.xml", 0, 7) == 0 ||
+						String.Compare(entry.fileName, 0, "workbook.xml", 0, 12) == 0 ||
+						String.Compare(entry.fileName, 0, "theme1", 0, 6) == 0 ||
+						String.Compare(entry.fileName, 0, "sharedStrings", 0, 13) == 0 ||
+						String.Compare(entry.fileName, 0, "sheet", 0, 5) == 0)
 					{
 						XmlReaderSettings readerSettings = new XmlReaderSettings();
 						readerSettings.IgnoreComments = true;
 						readerSettings.IgnoreProcessingInstructions = true;
 						readerSettings.IgnoreWhitespace = true;
-						removeFiles.xlsxXml.reader = XmlReader.Create(new MemoryStream(removeFiles.fileData), readerSettings);
-						removeFiles.xlsxXml.Attach();
-						removeFiles.xlsxXml.namespaceURI = removeFiles.xlsxXml.reader.NamespaceURI;
-						if (String.Compare(removeFiles.fileName, 0, "sheet", 0, 5) == 0 && removeFiles.fileName.EndsWith(".xml") && szFileName.StartsWith("xl/worksheets/"))
+						entry.xlsxXml.reader = XmlReader.Create(new MemoryStream(entry.fileData), readerSettings);
+						entry.xlsxXml.Attach();
+						entry.xlsxXml.namespaceURI = entry.xlsxXml.reader.NamespaceURI;
+						if (String.Compare(entry.fileName, 0, "sheet", 0, 5) == 0 && entry.fileName.EndsWith(".xml") && szFileName.StartsWith("xl/worksheets/"))
 						{
-							int ex = removeFiles.fileName.Length;
-							if (String.Compare(removeFiles.fileName, ex - 4, ".xml", 0, 4) == 0)
+							int ex = entry.fileName.Length;
+							if (String.Compare(entry.fileName, ex - 4, ".xml", 0, 4) == 0)
 							{
 								// シートの場合は、検索ストリームリストと初期ファイルストリームの生成を行う
-								removeFiles.searchStream = new TemporaryFile[(Int32)WriteMode.Full / writeBlock];
-								removeFiles.searchStream[0] = new TemporaryFile(temporaryPath);
-								removeFiles.searchStream[0].Create(false);
+								entry.searchStream = new TemporaryFile[(Int32)WriteMode.Full / writeBlock];
+								entry.searchStream[0] = new TemporaryFile(temporaryPath);
+								entry.searchStream[0].Create(false);
 							}
 						}
 					}
 				}
-				removeFiles.temporaryPath	= temporaryPath;
-				removeFiles.writeBlock		= writeBlock;
-				xmlsEntry.Add(removeFiles);
+				entry.temporaryPath		= temporaryPath;
+				entry.writeBlock		= writeBlock;
+				xmlsEntry.Add(entry);
 			} while (unZip.unzGoToNextFile() != Compression.Libs.zlib.zlib_h.UNZ_END_OF_LIST_OF_FILE);
 			unZip.unzClose();
 
@@ -379,10 +379,10 @@ namespace JalvoRia.Xlsx
 			int startLength = filePath.Length;
 			for (int i = 0; i < nEntry; i++)
 			{
-				XmlsEntry files = xmlsEntry[i];
-				if (files.fullName.Length > 0 && String.Compare(files.fullName, 0, filePath, 0, startLength, false) == 0 )
+				XmlsEntry entry = xmlsEntry[i];
+				if (entry.fullName.Length > 0 && String.Compare(entry.fullName, 0, filePath, 0, startLength, false) == 0 )
 				{
-					int serial = Tools.wtoi(files.fullName.Substring(startLength));
+					int serial = Tools.wtoi(entry.fullName.Substring(startLength));
 					if (serial > nextSerial)
 					{
 						nextSerial = serial;
