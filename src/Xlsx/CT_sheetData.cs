@@ -4,6 +4,7 @@ using System.Xml;
 namespace JalvoRia.Xlsx
 {
     using JalvoRia.ExcelCreator;
+    using JalvoRia.ExcelCreator.Xlsx;
 
     /// <summary>
     /// Holds the rows of one worksheet in mainNodeList, kept sorted by zero-based row index so
@@ -12,7 +13,7 @@ namespace JalvoRia.Xlsx
     /// </summary>
     internal class CT_sheetData : XlsxBase
     {
-        internal int writeBlock = 1024;
+        internal int writeBlock = (int)WriteMode.Normal;
         internal int read_row_index = 0;
         internal int read_col_index = 0;
         internal int targetRow = -1;
@@ -790,7 +791,7 @@ namespace JalvoRia.Xlsx
             {
                 return false;
             }
-            if (sy < 0 || 1048575 < sy)
+            if (sy < 0 || XlsxShared.MaxRow < sy)
             {
                 return false;
             }

@@ -19,9 +19,8 @@ namespace JalvoRia.Xlsx
         }
 
         private void Init() {
-            // Bit 1 of baseExtendFlags is set for every break list, whether it is created empty or
-            // read from XML.
-            this.baseExtendFlags|=1;
+            // The flag is set for every break list, whether it is created empty or read from XML.
+            this.baseExtendFlags|=BASEFLAG_NoExportByCountZero;
         }
 
         internal override bool GetElementData(XmlReader reader) {
@@ -110,7 +109,7 @@ namespace JalvoRia.Xlsx
             if(pos<1)return(0);
             // In row mode a break id goes up to 1048575 (the last row index) and its max spans
             // columns up to 16383. Column mode swaps the two limits.
-            int max=this.rowBreakMode?1048575:16383;
+            int max=this.rowBreakMode?XlsxShared.MaxRow:XlsxShared.MaxColumn;
             if(pos>max)return(32);
             obj=new CT_brk();
             obj.internalId=pos;
@@ -127,7 +126,7 @@ namespace JalvoRia.Xlsx
             obj.internalId=pos;
             obj.id.value=obj.internalId.ToString();
             obj.man.value="1";
-            max=this.rowBreakMode?16383:1048575;
+            max=this.rowBreakMode?XlsxShared.MaxColumn:XlsxShared.MaxRow;
             obj.max.value=max.ToString();
             obj.LearnAttribute("id",null,obj.id);
             obj.LearnAttribute("max",null,obj.max);
