@@ -12,7 +12,7 @@ using Xunit;
 namespace JalvoRia.ExcelCreator.Tests
 {
 	/// <summary>
-	/// One test a job of CreatorExpress, as a caller uses it, each reading the saved file back.
+	/// The public calls of CreatorExpress as a caller uses them, each reading the saved file back.
 	/// </summary>
 	public class CreatorExpressTests : IDisposable
 	{
